@@ -298,9 +298,6 @@ namespace AutoWriteTechnic.ViewModel
                     this.FillSubject();
 
                     this.FillDetail();
-
-                    DataTable dt = sqlite.SelectData(dbSource, string.Format(SQLConst.SQL_SELECT_MAXIDPTEC, this.CategoryID, this.CurCateID)).Tables[0];
-                    maxPtec = (dt.Rows[0][0] == DBNull.Value) ? 0 : Convert.ToInt32(dt.Rows[0][0]);
                 });
             }
         }
@@ -350,6 +347,9 @@ namespace AutoWriteTechnic.ViewModel
                     {
                         return;
                     }
+
+                    DataTable dt = sqlite.SelectData(dbSource, string.Format(SQLConst.SQL_SELECT_MAXIDPTEC, this.CategoryID, this.CurCateID)).Tables[0];
+                    maxPtec = (dt.Rows[0][0] == DBNull.Value) ? 0 : Convert.ToInt32(dt.Rows[0][0]);
 
                     this.sqlite.InsertData(this.dbSource,
                        string.Format(SQLConst.SQL_INSERT_PTEC, ++maxPtec, this.CategoryID, this.SearchText, this.CurCateID));
@@ -743,15 +743,14 @@ namespace AutoWriteTechnic.ViewModel
                         return;
                     }
 
-                    this.OriRequired.Remove(PPcgSelectedItem);
-
-
                     this.ALLSubject.RemoveAll(x => x.CateID == CurCateID && x.TitleID == PPcgSelectedItem.TitleID);
                     this.ALLDetail.RemoveAll(x => x.CateID == CurCateID && x.TitleID == PPcgSelectedItem.TitleID);
                     this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PIECTITLE, PPcgSelectedItem.TitleID
                         , PPcgSelectedItem.Title, CurCateID));
 
                     this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PTECTHREE, CurCateID, PPcgSelectedItem.TitleID));
+
+                    this.OriRequired.Remove(PPcgSelectedItem);
                 });
             }
         }
@@ -1494,6 +1493,62 @@ namespace AutoWriteTechnic.ViewModel
             return 0;
         }
 
+        //单击放下技术要求
+        private int MouseLBtnDown(int X, int Y, int WParam)
+        {
+            ((SolidWorks.Interop.sldworks.Mouse)mouse).MouseMoveNotify -= MouseMove;
+            ((SolidWorks.Interop.sldworks.Mouse)mouse).MouseLBtnDownNotify -= MouseLBtnDown;
+            ann = null;
+            return 0;
+        }
+
+        //插入技术要求到工程图，随鼠标移动，单击放下
+        private void InsertCmdAction()
+        {
+            if (string.IsNullOrEmpty(Article))
+            {
+                return;
+            }
+
+            SldWorks iSwApp = ConnectSW.iSwApp;
+            if (iSwApp == null)
+            {
+                return;
+            }
+
+            ModelDoc2 modelDocument = (ModelDoc2)iSwApp.ActiveDoc;
+            if (modelDocument == null || modelDocument.GetType() != (int)swDocumentTypes_e.swDocDRAWING)
+            {
+                MsgBox("警告", "请先打开工程图!");
+                return;
+            }
+
+            //每行字数、字高、行距用已保存的设置
+            int rowFontNum = Convert.ToInt32(GetAppConfig("RowFontNum"));
+            StringBuilder sb = new StringBuilder(HeadTitle);
+            foreach (string line in Regex.Split(Article, "\r\n"))
+            {
+                foreach (string row in CutUnicodeString(line, rowFontNum))
+                {
+                    sb.Append(Environment.NewLine + row);
+                }
+            }
+
+            Note note = (Note)modelDocument.InsertNote(sb.ToString());
+            ann = (Annotation)note.GetAnnotation();
+            TextFormat textFormat = (TextFormat)ann.GetTextFormat(0);
+            textFormat.CharHeightInPts = Convert.ToInt32(GetAppConfig("FontHigh"));
+            textFormat.LineSpacing = Convert.ToDouble(GetAppConfig("RowSpace")) / 1000;
+            ann.SetTextFormat(0, false, textFormat);
+
+            view = modelDocument.ActiveView;
+            mouse = ((ModelView)view).GetMouse();
+            mathUtility = iSwApp.GetMathUtility();
+            viewform = ((ModelView)view).Transform;
+            ((SolidWorks.Interop.sldworks.Mouse)mouse).MouseMoveNotify += MouseMove;
+            ((SolidWorks.Interop.sldworks.Mouse)mouse).MouseLBtnDownNotify += MouseLBtnDown;
+        }
+
         public void DeleteOriDetail(object obj)
         {
             PTecDetailModel pdm = obj as PTecDetailModel;
@@ -1704,7 +1759,7 @@ namespace AutoWriteTechnic.ViewModel
                     {
                         sb.AppendLine(item.Title);
 
-                        foreach (var ptdm in ALLDetail.Where(x => x.TitleID == item.TitleID))
+                        foreach (var ptdm in ALLDetail.Where(x => x.TitleID == item.TitleID && x.CateID == CurCateID))
                         {
                             sb.AppendLine("***" + ptdm.Content.Replace("\r\n", string.Empty));
                         }

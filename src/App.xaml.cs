@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace AutoWriteTechnic
+{
+    public partial class App : Application
+    {
+    }
+}

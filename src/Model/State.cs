@@ -1,0 +1,11 @@
+namespace AutoWriteTechnic.Model
+{
+    public enum State
+    {
+        Init,
+        ADD,
+        Edit,
+        Delete,
+        PickADD
+    }
+}
