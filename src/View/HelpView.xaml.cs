@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace AutoWriteTechnic.View
+{
+    public partial class HelpView : UserControl
+    {
+        public HelpView()
+        {
+            InitializeComponent();
+        }
+    }
+}
