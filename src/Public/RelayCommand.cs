@@ -3,29 +3,10 @@ using System.Windows.Input;
 
 namespace AutoWriteTechnic.Public
 {
-    public class RelayCommand : ICommand
+    public class RelayCommand : RelayCommand<object>
     {
-        private readonly Action _execute;
-
-        public RelayCommand(Action execute)
+        public RelayCommand(Action execute) : base(parameter => execute())
         {
-            _execute = execute;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
-        public void Execute(object parameter)
-        {
-            _execute();
         }
     }
 
