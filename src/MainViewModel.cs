@@ -352,7 +352,7 @@ namespace AutoWriteTechnic.ViewModel
                     maxPtec = (dt.Rows[0][0] == DBNull.Value) ? 0 : Convert.ToInt32(dt.Rows[0][0]);
 
                     this.sqlite.InsertData(this.dbSource,
-                       string.Format(SQLConst.SQL_INSERT_PTEC, ++maxPtec, this.CategoryID, this.SearchText, this.CurCateID));
+                       SQLConst.SQL_INSERT_PTEC, ++maxPtec, this.CategoryID, this.SearchText, this.CurCateID);
 
                     PTecDetailModel ptdm = new PTecDetailModel()
                     {
@@ -388,7 +388,7 @@ namespace AutoWriteTechnic.ViewModel
                 {
                     ptdn.OriIsReadOnly = true;
                     //保存
-                    this.sqlite.UpdateData(this.dbSource, string.Format(SQLConst.SQL_UPDATE_MAXIDPTEC, ptdn.Content, ptdn.DetailID, ptdn.TitleID, ptdn.CateID));
+                    this.sqlite.UpdateData(this.dbSource, SQLConst.SQL_UPDATE_MAXIDPTEC, ptdn.Content, ptdn.DetailID, ptdn.TitleID, ptdn.CateID);
                 });
             }
         }
@@ -404,8 +404,7 @@ namespace AutoWriteTechnic.ViewModel
                         return;
                     }
 
-                    string sql = string.Format(SQLConst.SQL_UPDATE_PTEC_EDIT, obj.Content, obj.UseOrder, obj.DetailID, obj.TitleID, obj.CateID);
-                    this.sqlite.UpdateData(this.dbSource, sql);
+                    this.sqlite.UpdateData(this.dbSource, SQLConst.SQL_UPDATE_PTEC_EDIT, obj.Content, obj.UseOrder, obj.DetailID, obj.TitleID, obj.CateID);
                 });
             }
         }
@@ -710,8 +709,8 @@ namespace AutoWriteTechnic.ViewModel
                 {
                     this.PPcgSelectedItem = pdm;
 
-                    this.sqlite.UpdateData(this.dbSource, string.Format(SQLConst.SQL_UPDATE_PIECTITLE,
-                                                   pdm.Title, pdm.TitleID, CurCateID));
+                    this.sqlite.UpdateData(this.dbSource, SQLConst.SQL_UPDATE_PIECTITLE,
+                                                   pdm.Title, pdm.TitleID, CurCateID);
                 });
             }
         }
@@ -770,8 +769,8 @@ namespace AutoWriteTechnic.ViewModel
                     this.OriRequired.Add(ptm);
 
                     this.ALLSubject.Add(ptm);
-                    this.sqlite.InsertData(this.dbSource, string.Format(SQLConst.SQL_INSERT_PIECTITLE,
-                                                   ptm.TitleID, ptm.Title, CurCateID));
+                    this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PIECTITLE,
+                                                   ptm.TitleID, ptm.Title, CurCateID);
                 });
             }
         }
@@ -790,13 +789,13 @@ namespace AutoWriteTechnic.ViewModel
                                 break;
 
                             case State.ADD:
-                                this.sqlite.InsertData(this.dbSource, string.Format(SQLConst.SQL_INSERT_PIECTITLE,
-                                                             item.TitleID, item.Title, CurCateID));
+                                this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PIECTITLE,
+                                                             item.TitleID, item.Title, CurCateID);
                                 break;
 
                             case State.Edit:
-                                this.sqlite.UpdateData(this.dbSource, string.Format(SQLConst.SQL_UPDATE_PIECTITLE,
-                                                               item.Title, item.TitleID, CurCateID));
+                                this.sqlite.UpdateData(this.dbSource, SQLConst.SQL_UPDATE_PIECTITLE,
+                                                               item.Title, item.TitleID, CurCateID);
                                 break;
 
                             case State.Delete:
@@ -843,7 +842,7 @@ namespace AutoWriteTechnic.ViewModel
                                      foreach (string item in txts)
                                      {
                                          list.Add(new PTecDetailModel() { CateID = CurCateID, Content = item, TitleID = titleid, DetailID = detailid, UseOrderState = true });
-                                         this.sqlite.InsertData(this.dbSource, string.Format(SQLConst.SQL_INSERT_PTEC, detailid, titleid, item, CurCateID));
+                                         this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PTEC, detailid, titleid, item, CurCateID);
                                          detailid++;
                                      }
                                      return list;
@@ -860,7 +859,7 @@ namespace AutoWriteTechnic.ViewModel
                            if (pickTmp?.StateValue == State.PickADD)
                            {
                                this.sqlite.InsertData(this.dbSource,
-                                  string.Format(SQLConst.SQL_INSERT_PIECTITLE, pickTmp.TitleID, pickTmp.Title, pickTmp.CateID));
+                                  SQLConst.SQL_INSERT_PIECTITLE, pickTmp.TitleID, pickTmp.Title, pickTmp.CateID);
 
                                var list = ptm(pdvm.PickContent, pickTmp.TitleID, 1);
 
@@ -990,7 +989,7 @@ namespace AutoWriteTechnic.ViewModel
                                 string txt;
 
                                 string name = Path.GetFileName(filePath).Replace(Path.GetExtension(filePath), string.Empty);
-                                this.sqlite.InsertData(this.dbSource, string.Format(SQLConst.SQL_INSERT_PTECHNICCATEGORY, cateid, name));
+                                this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PTECHNICCATEGORY, cateid, name);
                                 this.CategoryList.Add(new PTecCategory() { CategoryID = cateid, CategoryName = name });
                                 CgSelectedIdx = CategoryList.Count - 1;
 
@@ -999,7 +998,7 @@ namespace AutoWriteTechnic.ViewModel
                                     //排除空行
                                     if (txt.IndexOf("***") == -1 && txt.Trim() != string.Empty)
                                     {
-                                        this.sqlite.InsertData(this.dbSource, string.Format(SQLConst.SQL_INSERT_PIECTITLE, titleid, txt, cateid));
+                                        this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PIECTITLE, titleid, txt, cateid);
 
                                         this.ALLSubject.Add(new PTecTitleModel() { CateID = cateid, StateValue = State.Init, TitleID = titleid, Title = txt });
                                         while ((txt = sr.ReadLine()) != null)
@@ -1010,7 +1009,7 @@ namespace AutoWriteTechnic.ViewModel
                                             }
 
                                             string content = txt.Replace("***", string.Empty);
-                                            this.sqlite.InsertData(this.dbSource, string.Format(SQLConst.SQL_INSERT_PTEC, detailid, titleid, content, cateid));
+                                            this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PTEC, detailid, titleid, content, cateid);
                                             this.ALLDetail.Add(new PTecDetailModel() { CateID = cateid, Content = content, DetailID = detailid, TitleID = titleid });
                                             detailid++;
                                         }
@@ -1622,7 +1621,7 @@ namespace AutoWriteTechnic.ViewModel
                     foreach (string item in txts)
                     {
                         list.Add(new PTecDetailModel() { CateID = CurCateID, Content = item, TitleID = titleid, DetailID = detailid, UseOrderState = true });
-                        this.sqlite.InsertData(this.dbSource, string.Format(SQLConst.SQL_INSERT_PTEC, detailid, titleid, item, CurCateID));
+                        this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PTEC, detailid, titleid, item, CurCateID);
                         detailid++;
                     }
                     return list;
@@ -1639,7 +1638,7 @@ namespace AutoWriteTechnic.ViewModel
                 if (pickTmp?.StateValue == State.PickADD)
                 {
                     this.sqlite.InsertData(this.dbSource,
-                       string.Format(SQLConst.SQL_INSERT_PIECTITLE, pickTmp.TitleID, pickTmp.Title, pickTmp.CateID));
+                       SQLConst.SQL_INSERT_PIECTITLE, pickTmp.TitleID, pickTmp.Title, pickTmp.CateID);
 
                     var list = ptm(pdvm.PickContent, pickTmp.TitleID, 1);
 

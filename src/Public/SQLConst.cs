@@ -1,6 +1,6 @@
 namespace AutoWriteTechnic.Public
 {
-    //模板 PTechnicCategory，主题 PTecTitle，技术要求 PTec；{n} 依 MainViewModel 中 string.Format 的参数顺序
+    //模板 PTechnicCategory，主题 PTecTitle，技术要求 PTec；{n} 依 MainViewModel 中 string.Format 的参数顺序，@pn 依 InsertData/UpdateData 的参数顺序
     public static class SQLConst
     {
         public const string DBNAME = "Technic.db";
@@ -12,14 +12,14 @@ namespace AutoWriteTechnic.Public
             "create table PTec(id integer, titleid integer, content text, CateID integer, useorder integer default 0);";
 
         public const string SQL_SELECT_PTECHNICCATEGORY = "select id, CategoryName from PTechnicCategory";
-        public const string SQL_INSERT_PTECHNICCATEGORY = "insert into PTechnicCategory(id, CategoryName) values({0}, '{1}')";
+        public const string SQL_INSERT_PTECHNICCATEGORY = "insert into PTechnicCategory(id, CategoryName) values(@p0, @p1)";
         public const string SQL_DELETE_PTECHNICCATEGORY = "delete from PTechnicCategory where id = {0}";
 
         public const string SQL_SELECT_PTECTITLE = "select id, title, CateID from PTecTitle";
         //(id, title, CateID)
-        public const string SQL_INSERT_PIECTITLE = "insert into PTecTitle(id, title, CateID) values({0}, '{1}', {2})";
+        public const string SQL_INSERT_PIECTITLE = "insert into PTecTitle(id, title, CateID) values(@p0, @p1, @p2)";
         //(title, id, CateID)
-        public const string SQL_UPDATE_PIECTITLE = "update PTecTitle set title = '{0}' where id = {1} and CateID = {2}";
+        public const string SQL_UPDATE_PIECTITLE = "update PTecTitle set title = @p0 where id = @p1 and CateID = @p2";
         //(id, title, CateID)
         public const string SQL_DELETE_PIECTITLE = "delete from PTecTitle where id = {0} and CateID = {2}";
         //(CateID)
@@ -29,11 +29,11 @@ namespace AutoWriteTechnic.Public
         //(titleid, CateID)
         public const string SQL_SELECT_MAXIDPTEC = "select max(id) from PTec where titleid = {0} and CateID = {1}";
         //(id, titleid, content, CateID)
-        public const string SQL_INSERT_PTEC = "insert into PTec(id, titleid, content, CateID) values({0}, {1}, '{2}', {3})";
+        public const string SQL_INSERT_PTEC = "insert into PTec(id, titleid, content, CateID) values(@p0, @p1, @p2, @p3)";
         //(content, id, titleid, CateID)
-        public const string SQL_UPDATE_MAXIDPTEC = "update PTec set content = '{0}' where id = {1} and titleid = {2} and CateID = {3}";
+        public const string SQL_UPDATE_MAXIDPTEC = "update PTec set content = @p0 where id = @p1 and titleid = @p2 and CateID = @p3";
         //(content, useorder, id, titleid, CateID)
-        public const string SQL_UPDATE_PTEC_EDIT = "update PTec set content = '{0}', useorder = {1} where id = {2} and titleid = {3} and CateID = {4}";
+        public const string SQL_UPDATE_PTEC_EDIT = "update PTec set content = @p0, useorder = @p1 where id = @p2 and titleid = @p3 and CateID = @p4";
         //(useorder, id, titleid, CateID)
         public const string SQL_UPDATE_PTEC_ORDER = "update PTec set useorder = {0} where id = {1} and titleid = {2} and CateID = {3}";
         public const string SQL_UPDATE_PTEC = SQL_UPDATE_PTEC_ORDER;

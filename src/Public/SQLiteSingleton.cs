@@ -30,14 +30,23 @@ namespace AutoWriteTechnic.Public
             }
         }
 
-        public int InsertData(string dbSource, string sql)
+        public int InsertData(string dbSource, string sql, params object[] values)
         {
-            return UpdateData(dbSource, new List<string> { sql });
+            return UpdateData(dbSource, sql, values);
         }
 
-        public int UpdateData(string dbSource, string sql)
+        //values 依次绑定到 sql 中的 @p0、@p1……
+        public int UpdateData(string dbSource, string sql, params object[] values)
         {
-            return UpdateData(dbSource, new List<string> { sql });
+            using (SQLiteConnection conn = Open(dbSource))
+            using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
+            {
+                for (int i = 0; i < values.Length; i++)
+                {
+                    cmd.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                return cmd.ExecuteNonQuery();
+            }
         }
 
         public int DeleteData(string dbSource, string sql)

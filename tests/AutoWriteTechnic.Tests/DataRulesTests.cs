@@ -18,16 +18,16 @@ namespace AutoWriteTechnic.Tests
         public DataRulesTests()
         {
             // as ImportCommand writes two templates; template 0 subject 1 holds a picked requirement with id 1
-            sqlite.InsertData(dbSource, string.Format(SQLConst.SQL_INSERT_PTECHNICCATEGORY, 0, "甲"));
-            sqlite.InsertData(dbSource, string.Format(SQLConst.SQL_INSERT_PIECTITLE, 0, "一般要求", 0));
-            sqlite.InsertData(dbSource, string.Format(SQLConst.SQL_INSERT_PTEC, 0, 0, "未注倒角C1", 0));
-            sqlite.InsertData(dbSource, string.Format(SQLConst.SQL_INSERT_PTEC, 1, 0, "去毛刺", 0));
-            sqlite.InsertData(dbSource, string.Format(SQLConst.SQL_INSERT_PIECTITLE, 1, "热处理", 0));
-            sqlite.InsertData(dbSource, string.Format(SQLConst.SQL_INSERT_PTEC, 1, 1, "调质HB220", 0));
-            sqlite.InsertData(dbSource, string.Format(SQLConst.SQL_INSERT_PTECHNICCATEGORY, 1, "乙"));
-            sqlite.InsertData(dbSource, string.Format(SQLConst.SQL_INSERT_PIECTITLE, 0, "一般要求", 1));
-            sqlite.InsertData(dbSource, string.Format(SQLConst.SQL_INSERT_PTEC, 0, 0, "锐边倒钝", 1));
-            sqlite.InsertData(dbSource, string.Format(SQLConst.SQL_INSERT_PTEC, 1, 0, "表面发黑", 1));
+            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTECHNICCATEGORY, 0, "甲");
+            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PIECTITLE, 0, "一般要求", 0);
+            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTEC, 0, 0, "未注倒角C1", 0);
+            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTEC, 1, 0, "去毛刺", 0);
+            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PIECTITLE, 1, "热处理'调质'", 0);
+            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTEC, 1, 1, "调质'HB220'", 0);
+            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTECHNICCATEGORY, 1, "乙");
+            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PIECTITLE, 0, "一般要求", 1);
+            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTEC, 0, 0, "锐边倒钝", 1);
+            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTEC, 1, 0, "表面发黑", 1);
         }
 
         public void Dispose()
@@ -58,9 +58,9 @@ namespace AutoWriteTechnic.Tests
         {
             Assert.Equal(new[] { "0,甲", "1,乙" },
                 Rows(SQLConst.SQL_SELECT_PTECHNICCATEGORY).Select(dr => $"{Convert.ToInt32(dr["id"])},{dr["CategoryName"]}").OrderBy(x => x));
-            Assert.Equal(new[] { "0,一般要求,0", "0,一般要求,1", "1,热处理,0" },
+            Assert.Equal(new[] { "0,一般要求,0", "0,一般要求,1", "1,热处理'调质',0" },
                 Rows(SQLConst.SQL_SELECT_PTECTITLE).Select(dr => $"{Convert.ToInt32(dr["id"])},{dr["title"]},{Convert.ToInt32(dr["CateID"])}").OrderBy(x => x));
-            Assert.Equal(new[] { "0,0,0,未注倒角C1,0", "0,0,1,锐边倒钝,0", "1,0,0,去毛刺,0", "1,0,1,表面发黑,0", "1,1,0,调质HB220,0" }, Details());
+            Assert.Equal(new[] { "0,0,0,未注倒角C1,0", "0,0,1,锐边倒钝,0", "1,0,0,去毛刺,0", "1,0,1,表面发黑,0", "1,1,0,调质'HB220',0" }, Details());
 
             // AddOriTitle numbers after the largest id of the subject
             Assert.Equal(1, Convert.ToInt32(MaxId(1, 0)));
@@ -70,17 +70,17 @@ namespace AutoWriteTechnic.Tests
         [Fact]
         public void EachUpdateTouchesOnlyItsRow()
         {
-            Assert.Equal(1, sqlite.UpdateData(dbSource, string.Format(SQLConst.SQL_UPDATE_MAXIDPTEC, "去毛刺，锐边倒钝", 1, 0, 0)));
-            Assert.Equal(1, sqlite.UpdateData(dbSource, string.Format(SQLConst.SQL_UPDATE_PTEC_EDIT, "表面镀锌", 5, 1, 0, 1)));
+            Assert.Equal(1, sqlite.UpdateData(dbSource, SQLConst.SQL_UPDATE_MAXIDPTEC, "去毛刺，'锐边'倒钝", 1, 0, 0));
+            Assert.Equal(1, sqlite.UpdateData(dbSource, SQLConst.SQL_UPDATE_PTEC_EDIT, "表面镀锌", 5, 1, 0, 1));
             Assert.Equal(2, sqlite.UpdateData(dbSource, new List<string>
             {
                 string.Format(SQLConst.SQL_UPDATE_PTEC_ORDER, 3, 1, 1, 0),
                 string.Format(SQLConst.SQL_UPDATE_PTEC, 2, 0, 0, 0)
             }));
-            Assert.Equal(1, sqlite.UpdateData(dbSource, string.Format(SQLConst.SQL_UPDATE_PIECTITLE, "技术条件", 0, 1)));
+            Assert.Equal(1, sqlite.UpdateData(dbSource, SQLConst.SQL_UPDATE_PIECTITLE, "技术条件", 0, 1));
 
-            Assert.Equal(new[] { "0,0,0,未注倒角C1,2", "0,0,1,锐边倒钝,0", "1,0,0,去毛刺，锐边倒钝,0", "1,0,1,表面镀锌,5", "1,1,0,调质HB220,3" }, Details());
-            Assert.Equal(new[] { "一般要求", "技术条件", "热处理" }, Rows(SQLConst.SQL_SELECT_PTECTITLE).Select(dr => dr["title"].ToString()).OrderBy(x => x));
+            Assert.Equal(new[] { "0,0,0,未注倒角C1,2", "0,0,1,锐边倒钝,0", "1,0,0,去毛刺，'锐边'倒钝,0", "1,0,1,表面镀锌,5", "1,1,0,调质'HB220',3" }, Details());
+            Assert.Equal(new[] { "一般要求", "技术条件", "热处理'调质'" }, Rows(SQLConst.SQL_SELECT_PTECTITLE).Select(dr => dr["title"].ToString()).OrderBy(x => x));
 
             // one transaction: a failing statement leaves the list's earlier ones undone
             Assert.ThrowsAny<Exception>(() => sqlite.UpdateData(dbSource, new List<string>
@@ -96,10 +96,10 @@ namespace AutoWriteTechnic.Tests
         {
             // DeleteCommand: the selected requirements of the current subject
             sqlite.DeleteData(dbSource, string.Format(SQLConst.SQL_DELETE_PTECMULTI, "(0,1)", 0, 0));
-            Assert.Equal(new[] { "0,0,1,锐边倒钝,0", "1,0,1,表面发黑,0", "1,1,0,调质HB220,0" }, Details());
+            Assert.Equal(new[] { "0,0,1,锐边倒钝,0", "1,0,1,表面发黑,0", "1,1,0,调质'HB220',0" }, Details());
 
             // PpcgDeleteCommand: a subject and its requirements
-            sqlite.DeleteData(dbSource, string.Format(SQLConst.SQL_DELETE_PIECTITLE, 1, "热处理", 0));
+            sqlite.DeleteData(dbSource, string.Format(SQLConst.SQL_DELETE_PIECTITLE, 1, "热处理'调质'", 0));
             sqlite.DeleteData(dbSource, string.Format(SQLConst.SQL_DELETE_PTECTHREE, 0, 1));
             Assert.Equal(new[] { "0,0", "0,1" }, Rows(SQLConst.SQL_SELECT_PTECTITLE).Select(dr => $"{dr["id"]},{dr["CateID"]}").OrderBy(x => x));
             Assert.Equal(new[] { "0,0,1,锐边倒钝,0", "1,0,1,表面发黑,0" }, Details());
