@@ -876,7 +876,7 @@ namespace AutoWriteTechnic.ViewModel
                            }
                            else
                            {
-                               int detailid = OriDetailRequired.Select(x => x.DetailID).Max() + 1;
+                               int detailid = ALLDetail.Where(x => x.CateID == CurCateID && x.TitleID == pickTmp.TitleID).Select(x => x.DetailID).DefaultIfEmpty(0).Max() + 1;
                                var list = ptm(pdvm.PickContent, pickTmp.TitleID, detailid);
 
 
@@ -924,7 +924,7 @@ namespace AutoWriteTechnic.ViewModel
                                string filename = "来自" + modelDocument.GetTitle();
                                string text = note.GetText();
 
-                               int maxTitle = this.OriRequired.Select(x => x.TitleID).Max() + 1;
+                               int maxTitle = this.OriRequired.Count > 0 ? this.OriRequired.Select(x => x.TitleID).Max() + 1 : 0;
                                PickDispalyViewModelcs pdvm = new PickDispalyViewModelcs();
                                pdvm.PickRequired = new ObservableCollection<PTecTitleModel>(this.OriRequired);
                                pdvm.PickRequired.Add(new PTecTitleModel()
@@ -1655,7 +1655,7 @@ namespace AutoWriteTechnic.ViewModel
                 }
                 else
                 {
-                    int detailid = OriDetailRequired.Select(x => x.DetailID).Max() + 1;
+                    int detailid = ALLDetail.Where(x => x.CateID == CurCateID && x.TitleID == pickTmp.TitleID).Select(x => x.DetailID).DefaultIfEmpty(0).Max() + 1;
                     var list = ptm(pdvm.PickContent, pickTmp.TitleID, detailid);
 
 
@@ -1705,7 +1705,7 @@ namespace AutoWriteTechnic.ViewModel
                     string filename = "来自" + modelDocument.GetTitle();
                     string text = note.GetText();
 
-                    int maxTitle = this.OriRequired.Select(x => x.TitleID).Max() + 1;
+                    int maxTitle = this.OriRequired.Count > 0 ? this.OriRequired.Select(x => x.TitleID).Max() + 1 : 0;
                     PickDispalyViewModelcs pdvm = new PickDispalyViewModelcs();
                     pdvm.PickRequired = new ObservableCollection<PTecTitleModel>(this.OriRequired);
                     pdvm.PickRequired.Add(new PTecTitleModel()
