@@ -987,14 +987,16 @@ namespace AutoWriteTechnic.ViewModel
                             using (StreamReader sr = new StreamReader(filePath))
                             {
                                 string txt;
+                                string next = null;
 
                                 string name = Path.GetFileName(filePath).Replace(Path.GetExtension(filePath), string.Empty);
                                 this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PTECHNICCATEGORY, cateid, name);
                                 this.CategoryList.Add(new PTecCategory() { CategoryID = cateid, CategoryName = name });
                                 CgSelectedIdx = CategoryList.Count - 1;
 
-                                while ((txt = sr.ReadLine()) != null)
+                                while ((txt = next ?? sr.ReadLine()) != null)
                                 {
+                                    next = null;
                                     //排除空行
                                     if (txt.IndexOf("***") == -1 && txt.Trim() != string.Empty)
                                     {
@@ -1005,6 +1007,7 @@ namespace AutoWriteTechnic.ViewModel
                                         {
                                             if (txt.IndexOf("***") != 0)
                                             {
+                                                next = txt;
                                                 break;
                                             }
 
