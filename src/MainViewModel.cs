@@ -1059,9 +1059,12 @@ namespace AutoWriteTechnic.ViewModel
 
                     try
                     {
-                        this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PTEC, CurCateID));
-                        this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PTECTITLE, CurCateID));
-                        this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PTECHNICCATEGORY, CurCateID));
+                        this.sqlite.UpdateData(this.dbSource, new List<string>
+                        {
+                            string.Format(SQLConst.SQL_DELETE_PTEC, CurCateID),
+                            string.Format(SQLConst.SQL_DELETE_PTECTITLE, CurCateID),
+                            string.Format(SQLConst.SQL_DELETE_PTECHNICCATEGORY, CurCateID)
+                        });
 
                         this.CategoryList.RemoveALL(x => x.CategoryID == CurCateID);
                         this.ALLSubject.RemoveAll(x => x.CateID == CurCateID);
@@ -1084,6 +1087,7 @@ namespace AutoWriteTechnic.ViewModel
                     catch (Exception ex)
                     {
                         LogHelper.WriteLog("删除分类", ex);
+                        MsgBox("提示", "删除失败！");
                     }
                 });
             }
