@@ -51,7 +51,7 @@ namespace AutoWriteTechnic.Public
 
         public int DeleteData(string dbSource, string sql)
         {
-            return UpdateData(dbSource, new List<string> { sql });
+            return UpdateData(dbSource, sql);
         }
 
         //一个事务内执行，返回影响的行数
