@@ -388,7 +388,7 @@ namespace AutoWriteTechnic.ViewModel
                 {
                     ptdn.OriIsReadOnly = true;
                     //保存
-                    this.sqlite.UpdateData(this.dbSource, SQLConst.SQL_UPDATE_MAXIDPTEC, ptdn.Content, ptdn.DetailID, ptdn.TitleID, ptdn.CateID);
+                    this.sqlite.UpdateData(this.dbSource, SQLConst.SQL_UPDATE_PTEC_CONTENT, ptdn.Content, ptdn.DetailID, ptdn.TitleID, ptdn.CateID);
                 });
             }
         }
@@ -709,7 +709,7 @@ namespace AutoWriteTechnic.ViewModel
                 {
                     this.PPcgSelectedItem = pdm;
 
-                    this.sqlite.UpdateData(this.dbSource, SQLConst.SQL_UPDATE_PIECTITLE,
+                    this.sqlite.UpdateData(this.dbSource, SQLConst.SQL_UPDATE_PTECTITLE,
                                                    pdm.Title, pdm.TitleID, CurCateID);
                 });
             }
@@ -744,10 +744,10 @@ namespace AutoWriteTechnic.ViewModel
 
                     this.ALLSubject.RemoveAll(x => x.CateID == CurCateID && x.TitleID == PPcgSelectedItem.TitleID);
                     this.ALLDetail.RemoveAll(x => x.CateID == CurCateID && x.TitleID == PPcgSelectedItem.TitleID);
-                    this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PIECTITLE, PPcgSelectedItem.TitleID
+                    this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PTECTITLE_ID, PPcgSelectedItem.TitleID
                         , PPcgSelectedItem.Title, CurCateID));
 
-                    this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PTECTHREE, CurCateID, PPcgSelectedItem.TitleID));
+                    this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PTEC_TITLE, CurCateID, PPcgSelectedItem.TitleID));
 
                     this.OriRequired.Remove(PPcgSelectedItem);
                 });
@@ -769,7 +769,7 @@ namespace AutoWriteTechnic.ViewModel
                     this.OriRequired.Add(ptm);
 
                     this.ALLSubject.Add(ptm);
-                    this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PIECTITLE,
+                    this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PTECTITLE,
                                                    ptm.TitleID, ptm.Title, CurCateID);
                 });
             }
@@ -789,20 +789,20 @@ namespace AutoWriteTechnic.ViewModel
                                 break;
 
                             case State.ADD:
-                                this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PIECTITLE,
+                                this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PTECTITLE,
                                                              item.TitleID, item.Title, CurCateID);
                                 break;
 
                             case State.Edit:
-                                this.sqlite.UpdateData(this.dbSource, SQLConst.SQL_UPDATE_PIECTITLE,
+                                this.sqlite.UpdateData(this.dbSource, SQLConst.SQL_UPDATE_PTECTITLE,
                                                                item.Title, item.TitleID, CurCateID);
                                 break;
 
                             case State.Delete:
-                                this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PIECTITLE,
+                                this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PTECTITLE_ID,
                                                                item.TitleID, item.Title, CurCateID));
 
-                                this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PTECTHREE, CurCateID, item.TitleID));
+                                this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PTEC_TITLE, CurCateID, item.TitleID));
                                 break;
 
                             default:
@@ -859,7 +859,7 @@ namespace AutoWriteTechnic.ViewModel
                            if (pickTmp?.StateValue == State.PickADD)
                            {
                                this.sqlite.InsertData(this.dbSource,
-                                  SQLConst.SQL_INSERT_PIECTITLE, pickTmp.TitleID, pickTmp.Title, pickTmp.CateID);
+                                  SQLConst.SQL_INSERT_PTECTITLE, pickTmp.TitleID, pickTmp.Title, pickTmp.CateID);
 
                                var list = ptm(pdvm.PickContent, pickTmp.TitleID, 1);
 
@@ -1000,7 +1000,7 @@ namespace AutoWriteTechnic.ViewModel
                                     //排除空行
                                     if (txt.IndexOf("***") == -1 && txt.Trim() != string.Empty)
                                     {
-                                        this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PIECTITLE, titleid, txt, cateid);
+                                        this.sqlite.InsertData(this.dbSource, SQLConst.SQL_INSERT_PTECTITLE, titleid, txt, cateid);
 
                                         this.ALLSubject.Add(new PTecTitleModel() { CateID = cateid, StateValue = State.Init, TitleID = titleid, Title = txt });
                                         while ((txt = sr.ReadLine()) != null)
@@ -1113,12 +1113,12 @@ namespace AutoWriteTechnic.ViewModel
                 {
                     foreach (PTecDetailModel pdtm in ALLDetail.Where(x => x.UseOrderState))
                     {
-                        this.sqlite.UpdateData(this.dbSource, string.Format(SQLConst.SQL_UPDATE_PTEC, pdtm.UseOrder, pdtm.DetailID, pdtm.TitleID, pdtm.CateID));
+                        this.sqlite.UpdateData(this.dbSource, string.Format(SQLConst.SQL_UPDATE_PTEC_ORDER, pdtm.UseOrder, pdtm.DetailID, pdtm.TitleID, pdtm.CateID));
                     }
 
                     foreach (SelDetailModel sdm in this.SelDetailRequired.Where(x => x.UseOrderState))
                     {
-                        this.sqlite.UpdateData(this.dbSource, string.Format(SQLConst.SQL_UPDATE_PTEC, sdm.UseOrder, sdm.DetailID, sdm.TitleID, sdm.CateID));
+                        this.sqlite.UpdateData(this.dbSource, string.Format(SQLConst.SQL_UPDATE_PTEC_ORDER, sdm.UseOrder, sdm.DetailID, sdm.TitleID, sdm.CateID));
                     }
 
                     UpdateAppConfig("IsRowNum", IsRowNum ? "1" : "0");
@@ -1562,7 +1562,7 @@ namespace AutoWriteTechnic.ViewModel
             this.OriDetailRequired.Remove(pdm);
             this.ALLDetail.Remove(pdm);
 
-            this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PTECTWO, pdm.CateID, pdm.DetailID, pdm.TitleID));
+            this.sqlite.DeleteData(this.dbSource, string.Format(SQLConst.SQL_DELETE_PTEC_ID, pdm.CateID, pdm.DetailID, pdm.TitleID));
         }
 
         //option 对话框
@@ -1645,7 +1645,7 @@ namespace AutoWriteTechnic.ViewModel
                 if (pickTmp?.StateValue == State.PickADD)
                 {
                     this.sqlite.InsertData(this.dbSource,
-                       SQLConst.SQL_INSERT_PIECTITLE, pickTmp.TitleID, pickTmp.Title, pickTmp.CateID);
+                       SQLConst.SQL_INSERT_PTECTITLE, pickTmp.TitleID, pickTmp.Title, pickTmp.CateID);
 
                     var list = ptm(pdvm.PickContent, pickTmp.TitleID, 1);
 

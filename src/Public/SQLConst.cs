@@ -17,11 +17,11 @@ namespace AutoWriteTechnic.Public
 
         public const string SQL_SELECT_PTECTITLE = "select id, title, CateID from PTecTitle";
         //(id, title, CateID)
-        public const string SQL_INSERT_PIECTITLE = "insert into PTecTitle(id, title, CateID) values(@p0, @p1, @p2)";
+        public const string SQL_INSERT_PTECTITLE = "insert into PTecTitle(id, title, CateID) values(@p0, @p1, @p2)";
         //(title, id, CateID)
-        public const string SQL_UPDATE_PIECTITLE = "update PTecTitle set title = @p0 where id = @p1 and CateID = @p2";
+        public const string SQL_UPDATE_PTECTITLE = "update PTecTitle set title = @p0 where id = @p1 and CateID = @p2";
         //(id, title, CateID)
-        public const string SQL_DELETE_PIECTITLE = "delete from PTecTitle where id = {0} and CateID = {2}";
+        public const string SQL_DELETE_PTECTITLE_ID = "delete from PTecTitle where id = {0} and CateID = {2}";
         //(CateID)
         public const string SQL_DELETE_PTECTITLE = "delete from PTecTitle where CateID = {0}";
 
@@ -31,18 +31,17 @@ namespace AutoWriteTechnic.Public
         //(id, titleid, content, CateID)
         public const string SQL_INSERT_PTEC = "insert into PTec(id, titleid, content, CateID) values(@p0, @p1, @p2, @p3)";
         //(content, id, titleid, CateID)
-        public const string SQL_UPDATE_MAXIDPTEC = "update PTec set content = @p0 where id = @p1 and titleid = @p2 and CateID = @p3";
+        public const string SQL_UPDATE_PTEC_CONTENT = "update PTec set content = @p0 where id = @p1 and titleid = @p2 and CateID = @p3";
         //(content, useorder, id, titleid, CateID)
         public const string SQL_UPDATE_PTEC_EDIT = "update PTec set content = @p0, useorder = @p1 where id = @p2 and titleid = @p3 and CateID = @p4";
         //(useorder, id, titleid, CateID)
         public const string SQL_UPDATE_PTEC_ORDER = "update PTec set useorder = {0} where id = {1} and titleid = {2} and CateID = {3}";
-        public const string SQL_UPDATE_PTEC = SQL_UPDATE_PTEC_ORDER;
         //("(1,2,…)", titleid, CateID)
         public const string SQL_DELETE_PTECMULTI = "delete from PTec where id in {0} and titleid = {1} and CateID = {2}";
         //(CateID, id, titleid)
-        public const string SQL_DELETE_PTECTWO = "delete from PTec where CateID = {0} and id = {1} and titleid = {2}";
+        public const string SQL_DELETE_PTEC_ID = "delete from PTec where CateID = {0} and id = {1} and titleid = {2}";
         //(CateID, titleid)
-        public const string SQL_DELETE_PTECTHREE = "delete from PTec where CateID = {0} and titleid = {1}";
+        public const string SQL_DELETE_PTEC_TITLE = "delete from PTec where CateID = {0} and titleid = {1}";
         //(CateID)
         public const string SQL_DELETE_PTEC = "delete from PTec where CateID = {0}";
     }

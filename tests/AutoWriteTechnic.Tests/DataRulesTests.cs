@@ -19,13 +19,13 @@ namespace AutoWriteTechnic.Tests
         {
             // as ImportCommand writes two templates; template 0 subject 1 holds a picked requirement with id 1
             sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTECHNICCATEGORY, 0, "甲");
-            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PIECTITLE, 0, "一般要求", 0);
+            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTECTITLE, 0, "一般要求", 0);
             sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTEC, 0, 0, "未注倒角C1", 0);
             sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTEC, 1, 0, "去毛刺", 0);
-            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PIECTITLE, 1, "热处理'调质'", 0);
+            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTECTITLE, 1, "热处理'调质'", 0);
             sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTEC, 1, 1, "调质'HB220'", 0);
             sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTECHNICCATEGORY, 1, "乙");
-            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PIECTITLE, 0, "一般要求", 1);
+            sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTECTITLE, 0, "一般要求", 1);
             sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTEC, 0, 0, "锐边倒钝", 1);
             sqlite.InsertData(dbSource, SQLConst.SQL_INSERT_PTEC, 1, 0, "表面发黑", 1);
         }
@@ -70,14 +70,14 @@ namespace AutoWriteTechnic.Tests
         [Fact]
         public void EachUpdateTouchesOnlyItsRow()
         {
-            Assert.Equal(1, sqlite.UpdateData(dbSource, SQLConst.SQL_UPDATE_MAXIDPTEC, "去毛刺，'锐边'倒钝", 1, 0, 0));
+            Assert.Equal(1, sqlite.UpdateData(dbSource, SQLConst.SQL_UPDATE_PTEC_CONTENT, "去毛刺，'锐边'倒钝", 1, 0, 0));
             Assert.Equal(1, sqlite.UpdateData(dbSource, SQLConst.SQL_UPDATE_PTEC_EDIT, "表面镀锌", 5, 1, 0, 1));
             Assert.Equal(2, sqlite.UpdateData(dbSource, new List<string>
             {
                 string.Format(SQLConst.SQL_UPDATE_PTEC_ORDER, 3, 1, 1, 0),
-                string.Format(SQLConst.SQL_UPDATE_PTEC, 2, 0, 0, 0)
+                string.Format(SQLConst.SQL_UPDATE_PTEC_ORDER, 2, 0, 0, 0)
             }));
-            Assert.Equal(1, sqlite.UpdateData(dbSource, SQLConst.SQL_UPDATE_PIECTITLE, "技术条件", 0, 1));
+            Assert.Equal(1, sqlite.UpdateData(dbSource, SQLConst.SQL_UPDATE_PTECTITLE, "技术条件", 0, 1));
 
             Assert.Equal(new[] { "0,0,0,未注倒角C1,2", "0,0,1,锐边倒钝,0", "1,0,0,去毛刺，'锐边'倒钝,0", "1,0,1,表面镀锌,5", "1,1,0,调质'HB220',3" }, Details());
             Assert.Equal(new[] { "一般要求", "技术条件", "热处理'调质'" }, Rows(SQLConst.SQL_SELECT_PTECTITLE).Select(dr => dr["title"].ToString()).OrderBy(x => x));
@@ -99,8 +99,8 @@ namespace AutoWriteTechnic.Tests
             Assert.Equal(new[] { "0,0,1,锐边倒钝,0", "1,0,1,表面发黑,0", "1,1,0,调质'HB220',0" }, Details());
 
             // PpcgDeleteCommand: a subject and its requirements
-            sqlite.DeleteData(dbSource, string.Format(SQLConst.SQL_DELETE_PIECTITLE, 1, "热处理'调质'", 0));
-            sqlite.DeleteData(dbSource, string.Format(SQLConst.SQL_DELETE_PTECTHREE, 0, 1));
+            sqlite.DeleteData(dbSource, string.Format(SQLConst.SQL_DELETE_PTECTITLE_ID, 1, "热处理'调质'", 0));
+            sqlite.DeleteData(dbSource, string.Format(SQLConst.SQL_DELETE_PTEC_TITLE, 0, 1));
             Assert.Equal(new[] { "0,0", "0,1" }, Rows(SQLConst.SQL_SELECT_PTECTITLE).Select(dr => $"{dr["id"]},{dr["CateID"]}").OrderBy(x => x));
             Assert.Equal(new[] { "0,0,1,锐边倒钝,0", "1,0,1,表面发黑,0" }, Details());
 
