@@ -48,7 +48,7 @@ namespace AutoWriteTechnic.ViewModel
 
         public List<PTecTitleModel> ALLSubject { get; private set; } = new List<PTecTitleModel>();
 
-        private ObservableCollection<PTecTitleModel> _orRequired =
+        private ObservableCollection<PTecTitleModel> _oriRequired =
             new ObservableCollection<PTecTitleModel>();
 
         private ObservableCollection<PTecDetailModel> _oriDetailRequired =
@@ -109,8 +109,8 @@ namespace AutoWriteTechnic.ViewModel
 
         public ObservableCollection<PTecTitleModel> OriRequired
         {
-            get { return _orRequired; }
-            set { _orRequired = value; this.RaisePropertyChanged("OriRequired"); }
+            get { return _oriRequired; }
+            set { _oriRequired = value; this.RaisePropertyChanged("OriRequired"); }
         }
 
         public int CategoryID
@@ -384,11 +384,11 @@ namespace AutoWriteTechnic.ViewModel
         {
             get
             {
-                return new RelayCommand<PTecDetailModel>((ptdn) =>
+                return new RelayCommand<PTecDetailModel>((ptdm) =>
                 {
-                    ptdn.OriIsReadOnly = true;
+                    ptdm.OriIsReadOnly = true;
                     //保存
-                    this.sqlite.UpdateData(this.dbSource, SQLConst.SQL_UPDATE_PTEC_CONTENT, ptdn.Content, ptdn.DetailID, ptdn.TitleID, ptdn.CateID);
+                    this.sqlite.UpdateData(this.dbSource, SQLConst.SQL_UPDATE_PTEC_CONTENT, ptdm.Content, ptdm.DetailID, ptdm.TitleID, ptdm.CateID);
                 });
             }
         }
@@ -616,14 +616,11 @@ namespace AutoWriteTechnic.ViewModel
                     {
                         return;
                     }
-                    int a = textbox.SelectionStart; //记录光标所在的字符索引
-                    int b;
-                    int c;
-                    int d;
-                    b = textbox.GetLineIndexFromCharacterIndex(a);
-                    c = textbox.GetCharacterIndexFromLineIndex(b); //从行索引中获取光标在text中的列索引
-                    d = textbox.GetLineLength(b);
-                    textbox.Select(c, d);
+                    int selStart = textbox.SelectionStart; //记录光标所在的字符索引
+                    int lineIndex = textbox.GetLineIndexFromCharacterIndex(selStart);
+                    int colIndex = textbox.GetCharacterIndexFromLineIndex(lineIndex); //从行索引中获取光标在text中的列索引
+                    int selLength = textbox.GetLineLength(lineIndex);
+                    textbox.Select(colIndex, selLength);
                 });
             }
         }
@@ -833,7 +830,7 @@ namespace AutoWriteTechnic.ViewModel
                        if (DialogResult == true)
                        {
                            //组合一个函数
-                           var ptm = (Func<string, int, int, ObservableCollection<PTecDetailModel>>)((string text, int titleid, int detailid) =>
+                           var insertDetails = (Func<string, int, int, ObservableCollection<PTecDetailModel>>)((string text, int titleid, int detailid) =>
                                  {
                                      List<string> txts = text.Split(new string[] { "\r\n" }, StringSplitOptions.None).Where(s => !string.IsNullOrEmpty(s)).
                                       ToList();
@@ -861,7 +858,7 @@ namespace AutoWriteTechnic.ViewModel
                                this.sqlite.InsertData(this.dbSource,
                                   SQLConst.SQL_INSERT_PTECTITLE, pickTmp.TitleID, pickTmp.Title, pickTmp.CateID);
 
-                               var list = ptm(pdvm.PickContent, pickTmp.TitleID, 1);
+                               var list = insertDetails(pdvm.PickContent, pickTmp.TitleID, 1);
 
                                this.OriRequired.Add(pickTmp);
                                this.ALLSubject.Add(pickTmp);
@@ -877,7 +874,7 @@ namespace AutoWriteTechnic.ViewModel
                            else
                            {
                                int detailid = ALLDetail.Where(x => x.CateID == CurCateID && x.TitleID == pickTmp.TitleID).Select(x => x.DetailID).DefaultIfEmpty(0).Max() + 1;
-                               var list = ptm(pdvm.PickContent, pickTmp.TitleID, detailid);
+                               var list = insertDetails(pdvm.PickContent, pickTmp.TitleID, detailid);
 
 
                                if (OriDetailRequired.Where(x => x.TitleID == pickTmp.TitleID).Count() > 0)
@@ -914,10 +911,10 @@ namespace AutoWriteTechnic.ViewModel
                            return false;
                        }
 
-                       SelectionMgr selectionMarager = (SelectionMgr)modelDocument.SelectionManager;
-                       if (selectionMarager.GetSelectedObjectCount() > 0 && selectionMarager.GetSelectedObjectType3(1, -1) == 15)
+                       SelectionMgr selectionManager = (SelectionMgr)modelDocument.SelectionManager;
+                       if (selectionManager.GetSelectedObjectCount() > 0 && selectionManager.GetSelectedObjectType3(1, -1) == 15)
                        {
-                           Note note = (Note)selectionMarager.GetSelectedObject6(1, -1);
+                           Note note = (Note)selectionManager.GetSelectedObject6(1, -1);
 
                            if (note != null)
                            {
@@ -1216,9 +1213,9 @@ namespace AutoWriteTechnic.ViewModel
             {
                 return;
             }
-            string[] Txts = Regex.Split(Article, "\r\n", RegexOptions.IgnoreCase);
+            string[] txts = Regex.Split(Article, "\r\n", RegexOptions.IgnoreCase);
 
-            Article = Recombine(NumDel(Txts));
+            Article = Recombine(NumDel(txts));
         }
 
         //添加或删除序号
@@ -1462,7 +1459,7 @@ namespace AutoWriteTechnic.ViewModel
             return ((HwndSource)PresentationSource.FromVisual(popup.Child)).Handle;
         }
 
-        private string[] CutUnicodeString(string str, int LineLeth)
+        private string[] CutUnicodeString(string str, int lineLength)
         {
             char[] strChar = str.ToCharArray();
             int strlth = 0;
@@ -1478,7 +1475,7 @@ namespace AutoWriteTechnic.ViewModel
                     strlth += 2;
                 }
                 desstr += strChar[i].ToString();
-                if (strlth >= LineLeth)
+                if (strlth >= lineLength)
                 {
                     desstr += "ぺ";
                     strlth = 0;
@@ -1619,7 +1616,7 @@ namespace AutoWriteTechnic.ViewModel
             if (DialogResult == true)
             {
                 //组合一个函数
-                var ptm = (Func<string, int, int, ObservableCollection<PTecDetailModel>>)((string text, int titleid, int detailid) =>
+                var insertDetails = (Func<string, int, int, ObservableCollection<PTecDetailModel>>)((string text, int titleid, int detailid) =>
                 {
                     List<string> txts = text.Split(new string[] { "\r\n" }, StringSplitOptions.None).Where(s => !string.IsNullOrEmpty(s)).
                      ToList();
@@ -1647,7 +1644,7 @@ namespace AutoWriteTechnic.ViewModel
                     this.sqlite.InsertData(this.dbSource,
                        SQLConst.SQL_INSERT_PTECTITLE, pickTmp.TitleID, pickTmp.Title, pickTmp.CateID);
 
-                    var list = ptm(pdvm.PickContent, pickTmp.TitleID, 1);
+                    var list = insertDetails(pdvm.PickContent, pickTmp.TitleID, 1);
 
                     this.OriRequired.Add(pickTmp);
                     this.ALLSubject.Add(pickTmp);
@@ -1663,7 +1660,7 @@ namespace AutoWriteTechnic.ViewModel
                 else
                 {
                     int detailid = ALLDetail.Where(x => x.CateID == CurCateID && x.TitleID == pickTmp.TitleID).Select(x => x.DetailID).DefaultIfEmpty(0).Max() + 1;
-                    var list = ptm(pdvm.PickContent, pickTmp.TitleID, detailid);
+                    var list = insertDetails(pdvm.PickContent, pickTmp.TitleID, detailid);
 
 
                     if (OriDetailRequired.Where(x => x.TitleID == pickTmp.TitleID).Count() > 0)
@@ -1702,10 +1699,10 @@ namespace AutoWriteTechnic.ViewModel
                 return false;
             }
 
-            SelectionMgr selectionMarager = (SelectionMgr)modelDocument.SelectionManager;
-            if (selectionMarager.GetSelectedObjectCount() > 0 && selectionMarager.GetSelectedObjectType3(1, -1) == 15)
+            SelectionMgr selectionManager = (SelectionMgr)modelDocument.SelectionManager;
+            if (selectionManager.GetSelectedObjectCount() > 0 && selectionManager.GetSelectedObjectType3(1, -1) == 15)
             {
-                Note note = (Note)selectionMarager.GetSelectedObject6(1, -1);
+                Note note = (Note)selectionManager.GetSelectedObject6(1, -1);
 
                 if (note != null)
                 {
