@@ -23,7 +23,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Interop;
-using System.Windows.Threading;
 
 namespace AutoWriteTechnic.ViewModel
 {
@@ -609,9 +608,8 @@ namespace AutoWriteTechnic.ViewModel
         {
             get
             {
-                return new RelayCommand<TextBox>((obj) =>
+                return new RelayCommand<TextBox>((textbox) =>
                 {
-                    TextBox textbox = obj as TextBox;
                     if (string.IsNullOrEmpty(textbox.Text))
                     {
                         return;
@@ -830,7 +828,7 @@ namespace AutoWriteTechnic.ViewModel
                        if (DialogResult == true)
                        {
                            //组合一个函数
-                           var insertDetails = (Func<string, int, int, ObservableCollection<PTecDetailModel>>)((string text, int titleid, int detailid) =>
+                           Func<string, int, int, ObservableCollection<PTecDetailModel>> insertDetails = (text, titleid, detailid) =>
                                  {
                                      List<string> txts = text.Split(new string[] { "\r\n" }, StringSplitOptions.None).Where(s => !string.IsNullOrEmpty(s)).
                                       ToList();
@@ -843,17 +841,17 @@ namespace AutoWriteTechnic.ViewModel
                                          detailid++;
                                      }
                                      return list;
-                                 });
+                                 };
 
-                           PickDispalyViewModelcs pdvm = ((PickDispalyViewModelcs)pickDisplay.DataContext);
+                           PickDispalyViewModelcs pdvm = (PickDispalyViewModelcs)pickDisplay.DataContext;
                            PTecTitleModel pickTmp = pdvm.PickRequired.Where(x => x.TitleID == pdvm.PickSelectedID)
-                                .Select(x => x).SingleOrDefault();
+                                .SingleOrDefault();
                            if (pickTmp == null)
                            {
                                return;
                            }
 
-                           if (pickTmp?.StateValue == State.PickADD)
+                           if (pickTmp.StateValue == State.PickADD)
                            {
                                this.sqlite.InsertData(this.dbSource,
                                   SQLConst.SQL_INSERT_PTECTITLE, pickTmp.TitleID, pickTmp.Title, pickTmp.CateID);
@@ -889,7 +887,7 @@ namespace AutoWriteTechnic.ViewModel
                    {
                        SldWorks iSwApp = ConnectSW.iSwApp;
 
-                       if (ConnectSW.iSwApp == null)
+                       if (iSwApp == null)
                        {
                            return false;
                        }
@@ -966,7 +964,7 @@ namespace AutoWriteTechnic.ViewModel
                 {
                     var dlg = new OpenFileDialog
                     {
-                        Filter = $"文本文件|*.txt",
+                        Filter = "文本文件|*.txt",
                         DefaultExt = ".txt",
                         Title = "打开UTF8编码的文本文件，如果不是UTF8，请将文本文件另存为UTF8编码！",
                         InitialDirectory = OtherConst.EXEPATH
@@ -1175,8 +1173,7 @@ namespace AutoWriteTechnic.ViewModel
                     }
                     this.OriDetailRequired =
                        ALLDetail.Where(x => x.CateID == CurCateID && x.Content.Contains(str)).
-                       Select(x => x).OrderByDescending(x => x.UseOrder).ToObservableCollection();
-                    return;
+                       OrderByDescending(x => x.UseOrder).ToObservableCollection();
                 });
             }
         }
@@ -1189,7 +1186,7 @@ namespace AutoWriteTechnic.ViewModel
                 {
                     IsPPSearch = true;
                     SearchList = ALLDetail.Where(x => x.Content.Contains(SearchText) && x.CateID == CurCateID).
-                        Select(x => x).Take(8).ToObservableCollection();
+                        Take(8).ToObservableCollection();
                 });
             }
         }
@@ -1391,7 +1388,7 @@ namespace AutoWriteTechnic.ViewModel
         //填充父列表
         private void FillSubject()
         {
-            this.OriRequired = this.ALLSubject.Where(x => x.CateID == CurCateID).Select(x => x).
+            this.OriRequired = this.ALLSubject.Where(x => x.CateID == CurCateID).
                  ToObservableCollection();
             this.SubSelectedIndex = 0;
         }
@@ -1401,7 +1398,7 @@ namespace AutoWriteTechnic.ViewModel
         {
             this.OriDetailRequired =
                 ALLDetail.Where(x => x.TitleID == CategoryID && x.CateID == CurCateID).
-                Select(x => x).OrderByDescending(x => x.UseOrder).ToObservableCollection();
+                OrderByDescending(x => x.UseOrder).ToObservableCollection();
         }
 
         private string GetAppConfig(string strKey)
@@ -1410,7 +1407,7 @@ namespace AutoWriteTechnic.ViewModel
             {
                 if (key == strKey)
                 {
-                    return _config.AppSettings.Settings[strKey].Value.ToString();
+                    return _config.AppSettings.Settings[strKey].Value;
                 }
             }
             return null;
@@ -1611,12 +1608,12 @@ namespace AutoWriteTechnic.ViewModel
         }
 
         //动态获取拾取窗体
-        private void BtnPickCommandAction(System.Nullable<bool> DialogResult, MetroWindow pickDisplay)
+        private void BtnPickCommandAction(bool? DialogResult, MetroWindow pickDisplay)
         {
             if (DialogResult == true)
             {
                 //组合一个函数
-                var insertDetails = (Func<string, int, int, ObservableCollection<PTecDetailModel>>)((string text, int titleid, int detailid) =>
+                Func<string, int, int, ObservableCollection<PTecDetailModel>> insertDetails = (text, titleid, detailid) =>
                 {
                     List<string> txts = text.Split(new string[] { "\r\n" }, StringSplitOptions.None).Where(s => !string.IsNullOrEmpty(s)).
                      ToList();
@@ -1629,17 +1626,17 @@ namespace AutoWriteTechnic.ViewModel
                         detailid++;
                     }
                     return list;
-                });
+                };
 
-                PickDispalyViewModelcs pdvm = ((PickDispalyViewModelcs)pickDisplay.DataContext);
+                PickDispalyViewModelcs pdvm = (PickDispalyViewModelcs)pickDisplay.DataContext;
                 PTecTitleModel pickTmp = pdvm.PickRequired.Where(x => x.TitleID == pdvm.PickSelectedID)
-                     .Select(x => x).SingleOrDefault();
+                     .SingleOrDefault();
                 if (pickTmp == null)
                 {
                     return;
                 }
 
-                if (pickTmp?.StateValue == State.PickADD)
+                if (pickTmp.StateValue == State.PickADD)
                 {
                     this.sqlite.InsertData(this.dbSource,
                        SQLConst.SQL_INSERT_PTECTITLE, pickTmp.TitleID, pickTmp.Title, pickTmp.CateID);
@@ -1677,7 +1674,7 @@ namespace AutoWriteTechnic.ViewModel
         {
             SldWorks iSwApp = ConnectSW.iSwApp;
 
-            if (ConnectSW.iSwApp == null)
+            if (iSwApp == null)
             {
                 return false;
             }
@@ -1779,7 +1776,7 @@ namespace AutoWriteTechnic.ViewModel
                             AffirmativeButtonText = "打开",
                             NegativeButtonText = "取消"
                         };
-                        var result = await DialogManager.ShowMessageAsync(MetroWin, "选择", $"导出成功，是否打开！",
+                        var result = await DialogManager.ShowMessageAsync(MetroWin, "选择", "导出成功，是否打开！",
                              MessageDialogStyle.AffirmativeAndNegative, mySettings);
 
                         if (result == MessageDialogResult.Affirmative)
