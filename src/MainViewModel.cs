@@ -910,7 +910,7 @@ namespace AutoWriteTechnic.ViewModel
                        }
 
                        SelectionMgr selectionManager = (SelectionMgr)modelDocument.SelectionManager;
-                       if (selectionManager.GetSelectedObjectCount() > 0 && selectionManager.GetSelectedObjectType3(1, -1) == 15)
+                       if (selectionManager.GetSelectedObjectCount() > 0 && selectionManager.GetSelectedObjectType3(1, -1) == (int)swSelectType_e.swSelNOTES)
                        {
                            Note note = (Note)selectionManager.GetSelectedObject6(1, -1);
 
@@ -1697,7 +1697,7 @@ namespace AutoWriteTechnic.ViewModel
             }
 
             SelectionMgr selectionManager = (SelectionMgr)modelDocument.SelectionManager;
-            if (selectionManager.GetSelectedObjectCount() > 0 && selectionManager.GetSelectedObjectType3(1, -1) == 15)
+            if (selectionManager.GetSelectedObjectCount() > 0 && selectionManager.GetSelectedObjectType3(1, -1) == (int)swSelectType_e.swSelNOTES)
             {
                 Note note = (Note)selectionManager.GetSelectedObject6(1, -1);
 

@@ -96,4 +96,9 @@ namespace SolidWorks.Interop.swconst
     {
         swDocDRAWING = 3
     }
+
+    public enum swSelectType_e
+    {
+        swSelNOTES = 15
+    }
 }
