@@ -8,7 +8,7 @@ using Xunit;
 
 namespace AutoWriteTechnic.Tests
 {
-    // The data rules MainViewModel's jobs rest on, called as MainViewModel calls them,
+    // The data rules MainViewModel's commands rest on, called as MainViewModel calls them,
     // on a new database that SQLiteSingleton creates from the schema.
     public class DataRulesTests : IDisposable
     {
